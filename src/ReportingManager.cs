@@ -13,6 +13,7 @@ using Elravo.Reporting.Shared.ViewModels;
 using Elravo.Utils;
 using Elravo.Utils.Manifests;
 using Elravo.Utils.StaticUtils;
+using Qml = Elravo.Utils.Qml;
 
 namespace Elravo.Reporting.Shared
 {
