@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Elravo.Tools.StaticUtils;
+using Elravo.Utils.Qml;
 using Xunit;
 
 // ExportPresetManager is static, so no two tests may use it at once.
@@ -40,6 +42,84 @@ namespace Elravo.Reporting.Shared.Tests
       var preset = ExportPresetManager.GetPreset("Weekly", "Pdf");
       Assert.Equal("Pdf", preset.Attributes["Type"]);
       Assert.Equal("weekly.pdf", preset.SafeGetInnerText(ReportSettingsModel.FilenameProperty));
+    }
+    [Fact]
+    public void SettingsComeBackFromAPreset()
+    {
+      var settings = new TestSettings();
+      var changes = new List<string>();
+      settings.PropertyChanged += (aSender, aArgs) => changes.Add(aArgs.PropertyName);
+      settings.Filename = "weekly.pdf";
+      Assert.Equal(new[] {ReportSettingsModel.FilenameProperty}, changes);
+
+      ExportPresetManager.LoadFromFile(PresetsFile);
+      var qml = new QmlDocument("ExportSettings", "Type", "Pdf");
+      settings.AddToQml(qml.RootNode);
+      Assert.True(ExportPresetManager.SetPreset("Weekly", qml.RootNode));
+
+      var loaded = new TestSettings();
+      loaded.ReadFromQml(ExportPresetManager.GetPreset("Weekly", "Pdf"));
+      Assert.Equal("weekly.pdf", loaded.Filename);
+    }
+
+    [Fact]
+    public void SetPresetReplacesOnlyTheSameNameAndType()
+    {
+      ExportPresetManager.LoadFromFile(PresetsFile);
+      ExportPresetManager.SetPreset("Weekly", TestSettings.Preset("Pdf", "old.pdf"));
+      ExportPresetManager.SetPreset("Weekly", TestSettings.Preset("Pdf", "new.pdf"));
+      ExportPresetManager.SetPreset("Weekly", TestSettings.Preset("Csv", "weekly.csv"));
+
+      Assert.Equal(new[] {"Weekly"}, ExportPresetManager.GetPresets("Pdf"));
+      Assert.Equal(new[] {"Weekly", "Weekly"}, ExportPresetManager.GetPresets());
+      Assert.Equal("new.pdf", ExportPresetManager.GetPreset("Weekly", "Pdf").SafeGetInnerText(ReportSettingsModel.FilenameProperty));
+      Assert.Equal("weekly.csv", ExportPresetManager.GetPreset("Weekly", "Csv").SafeGetInnerText(ReportSettingsModel.FilenameProperty));
+      Assert.Null(ExportPresetManager.GetPreset("Monthly", "Pdf"));
+      Assert.False(ExportPresetManager.SetPreset("Monthly", null));
+    }
+
+    [Fact]
+    public void RemovePresetRemovesOnlyAMatch()
+    {
+      ExportPresetManager.LoadFromFile(PresetsFile);
+      ExportPresetManager.SetPreset("Weekly", TestSettings.Preset("Pdf", "weekly.pdf"));
+      ExportPresetManager.SetPreset("Weekly", TestSettings.Preset("Csv", "weekly.csv"));
+
+      Assert.True(ExportPresetManager.RemovePreset("Weekly", "Pdf"));
+      Assert.False(ExportPresetManager.RemovePreset("Weekly", "Pdf"));
+      Assert.Empty(ExportPresetManager.GetPresets("Pdf"));
+      Assert.Equal(new[] {"Weekly"}, ExportPresetManager.GetPresets("Csv"));
+    }
+
+    [Fact]
+    public void AFailedLoadKeepsThePresetsAndStopsSave()
+    {
+      ExportPresetManager.LoadFromFile(PresetsFile);
+      ExportPresetManager.SetPreset("Weekly", TestSettings.Preset("Pdf", "weekly.pdf"));
+      var brokenFile = Path.Combine(mFolder, "Broken.xml");
+      File.WriteAllText(brokenFile, "<ExportPresets><Preset>");
+
+      ExportPresetManager.LoadFromFile(brokenFile);
+      ExportPresetManager.Save();
+
+      Assert.Equal(new[] {"Weekly"}, ExportPresetManager.GetPresets());
+      Assert.Equal("<ExportPresets><Preset>", File.ReadAllText(brokenFile));
+      Assert.False(File.Exists(PresetsFile));
+    }
+
+    [Fact]
+    public void SaveCreatesTheFolderAndClearLeavesAnEmptyFile()
+    {
+      var file = Path.Combine(mFolder, "Missing", ExportPresetManager.PresetsFileName);
+      ExportPresetManager.LoadFromFile(file);
+      ExportPresetManager.SetPreset("Weekly", TestSettings.Preset("Pdf", "weekly.pdf"));
+      Assert.True(ExportPresetManager.SaveToFile(file));
+
+      ExportPresetManager.Clear();
+      ExportPresetManager.Save();
+      ExportPresetManager.LoadFromFile(file);
+
+      Assert.Empty(ExportPresetManager.GetPresets());
     }
   }
 }
