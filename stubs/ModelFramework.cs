@@ -21,7 +21,7 @@ namespace Elravo.ModelFramework
     void RaisePropertyChanged(string aPropertyName);
   }
 
-  public class BaseModel
+  public class BaseModel : PropertyChangedNotifier
   {
   }
 
@@ -30,11 +30,11 @@ namespace Elravo.ModelFramework
   /// </summary>
   public class HierarchicalModel : BaseModel
   {
-    private static long sLastId;
+    private static ulong sLastId;
 
     public HierarchicalModel()
     {
-      Id = (ulong) System.Threading.Interlocked.Increment(ref sLastId);
+      Id = ++sLastId;
       ModelRepository.Instance.Register(this);
     }
 
@@ -55,10 +55,7 @@ namespace Elravo.ModelFramework
 
     internal void Register(HierarchicalModel aModel)
     {
-      lock (mModels)
-      {
-        mModels[aModel.Id] = aModel;
-      }
+      mModels[aModel.Id] = aModel;
     }
 
     /// <summary>
@@ -66,10 +63,7 @@ namespace Elravo.ModelFramework
     /// </summary>
     public T GetModel<T>(ulong aId) where T : class
     {
-      lock (mModels)
-      {
-        return mModels.TryGetValue(aId, out var model) ? model as T : null;
-      }
+      return mModels.TryGetValue(aId, out var model) ? model as T : null;
     }
   }
 
@@ -90,14 +84,14 @@ namespace Elravo.ModelFramework
     public TextRepository TextRepository { get; } = new TextRepository();
   }
 
+  /// <summary>
+  /// Stands for one model type; TypeInfoManager gives one per type.
+  /// </summary>
   public class TypeInfo
   {
-    internal TypeInfo(Type aType)
+    internal TypeInfo()
     {
-      Type = aType;
     }
-
-    public Type Type { get; }
   }
 
   public static class TypeInfoManager
@@ -109,15 +103,12 @@ namespace Elravo.ModelFramework
     /// </summary>
     public static TypeInfo GetTypeInfo(Type aType)
     {
-      lock (sTypeInfos)
+      if (!sTypeInfos.TryGetValue(aType, out var info))
       {
-        if (!sTypeInfos.TryGetValue(aType, out var info))
-        {
-          info = new TypeInfo(aType);
-          sTypeInfos.Add(aType, info);
-        }
-        return info;
+        info = new TypeInfo();
+        sTypeInfos.Add(aType, info);
       }
+      return info;
     }
   }
 
@@ -133,16 +124,9 @@ namespace Elravo.ModelFramework
 
   public class UiModel : BaseModel, IModelBase, IPublicPropertyChangedRaiser, INotifyPropertyChanged
   {
-    public event PropertyChangedEventHandler PropertyChanged;
-
     public virtual IClassSchema ClassSchema => null;
 
     public virtual TypeInfo TypeInfo => TypeInfoManager.GetTypeInfo(GetType());
-
-    public void RaisePropertyChanged(string aPropertyName)
-    {
-      PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(aPropertyName));
-    }
   }
 
   public class ObservableList<T> : ObservableCollection<T>

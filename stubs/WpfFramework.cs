@@ -5,29 +5,24 @@
  */
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
+using Elravo.ModelFramework;
 
 namespace Elravo.Wpf.Framework.App
 {
-  public class ViewModelBase : INotifyPropertyChanged, IDisposable
+  public class ViewModelBase : PropertyChangedNotifier, IDisposable
   {
-    public event PropertyChangedEventHandler PropertyChanged;
-
     /// <summary>
     /// The model this view model shows.
     /// </summary>
     public object Model { get; set; }
 
-    public void RaisePropertyChanged(string aPropertyName)
-    {
-      PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(aPropertyName));
-    }
-
+    /// <summary>
+    /// Holds nothing to release here; view models override it.
+    /// </summary>
     public virtual void Dispose()
     {
-      PropertyChanged = null;
     }
   }
 

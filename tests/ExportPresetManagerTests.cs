@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Elravo.Tools.StaticUtils;
-using Elravo.Utils.Qml;
 using Xunit;
 
 // ExportPresetManager is static, so no two tests may use it at once.
@@ -46,20 +45,16 @@ namespace Elravo.Reporting.Shared.Tests
     [Fact]
     public void SettingsComeBackFromAPreset()
     {
-      var settings = new TestSettings();
-      var changes = new List<string>();
-      settings.PropertyChanged += (aSender, aArgs) => changes.Add(aArgs.PropertyName);
-      settings.Filename = "weekly.pdf";
-      Assert.Equal(new[] {ReportSettingsModel.FilenameProperty}, changes);
-
       ExportPresetManager.LoadFromFile(PresetsFile);
-      var qml = new QmlDocument("ExportSettings", "Type", "Pdf");
-      settings.AddToQml(qml.RootNode);
-      Assert.True(ExportPresetManager.SetPreset("Weekly", qml.RootNode));
+      Assert.True(ExportPresetManager.SetPreset("Weekly", TestSettings.Preset("Pdf", "weekly.pdf").RootNode));
 
       var loaded = new TestSettings();
+      var changes = new List<string>();
+      loaded.PropertyChanged += (aSender, aArgs) => changes.Add(aArgs.PropertyName);
       loaded.ReadFromQml(ExportPresetManager.GetPreset("Weekly", "Pdf"));
+
       Assert.Equal("weekly.pdf", loaded.Filename);
+      Assert.Equal(new[] {ReportSettingsModel.FilenameProperty}, changes);
     }
 
     [Fact]
