@@ -29,11 +29,11 @@ namespace Elravo.Reporting.Shared
 
     /// <summary>
     /// The setter never stores null; it substitutes an empty document with only the root element.
-    /// The getter falls back to such a document while nothing has been assigned.
+    /// The getter stores such a document while nothing has been assigned.
     /// </summary>
     private static QmlDocument Settings
     {
-      get => sSettings ?? new QmlDocument(RootTagName);
+      get => sSettings ?? (sSettings = new QmlDocument(RootTagName));
       set => sSettings = value ?? new QmlDocument(RootTagName);
     }
 

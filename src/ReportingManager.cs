@@ -44,7 +44,7 @@ namespace Elravo.Reporting.Shared
         /// <summary>
         /// A null assembly selects the overload without an assembly argument, which
         /// InitializePackage uses for built-in reports. Any exception while building, initializing,
-        /// describing or merging a plugin is swallowed and that type is skipped. If MergeResources
+        /// describing or merging a plugin is logged and that type is skipped. If MergeResources
         /// throws, the plugin stays registered because it was added first.
         /// </summary>
         static void AnalyseAssembly(System.Reflection.Assembly aAssembly, Qml.QmlDocument configFileDoc)
@@ -56,7 +56,7 @@ namespace Elravo.Reporting.Shared
                 try
                 {
                     // With no parameterless constructor, GetConstructor returns null and Invoke
-                    // throws, which the catch absorbs.
+                    // throws, which the catch logs.
                     IReportingPluginHandle reportPlugin = interfaceType.GetConstructor(Type.EmptyTypes).Invoke(null) as IReportingPluginHandle;
                     if (reportPlugin == null) continue;
 
@@ -75,8 +75,9 @@ namespace Elravo.Reporting.Shared
                         reportPlugin.MergeResources(Application.Current.MainWindow.Resources);
                     }
                 }
-                catch
+                catch (Exception e)
                 {
+                    ApplicationManifest.GetLogger().DumpException(e, $"Failed to add plugin '{interfaceType}'");
                 }
             }
         }

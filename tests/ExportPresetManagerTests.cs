@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using Elravo.Tools.StaticUtils;
 using Xunit;
 
@@ -18,6 +19,8 @@ namespace Elravo.Reporting.Shared.Tests
     public ExportPresetManagerTests()
     {
       Directory.CreateDirectory(mFolder);
+      // Each test starts with no document stored, as a fresh program does.
+      typeof(ExportPresetManager).GetField("sSettings", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
     public void Dispose()
@@ -89,10 +92,14 @@ namespace Elravo.Reporting.Shared.Tests
     [Fact]
     public void AFailedLoadKeepsThePresetsAndStopsSave()
     {
-      ExportPresetManager.LoadFromFile(PresetsFile);
-      ExportPresetManager.SetPreset("Weekly", TestSettings.Preset("Pdf", "weekly.pdf"));
       var brokenFile = Path.Combine(mFolder, "Broken.xml");
       File.WriteAllText(brokenFile, "<ExportPresets><Preset>");
+      ExportPresetManager.LoadFromFile(brokenFile);
+      ExportPresetManager.SetPreset("Daily", TestSettings.Preset("Pdf", "daily.pdf"));
+      Assert.Equal(new[] {"Daily"}, ExportPresetManager.GetPresets());
+
+      ExportPresetManager.LoadFromFile(PresetsFile);
+      ExportPresetManager.SetPreset("Weekly", TestSettings.Preset("Pdf", "weekly.pdf"));
 
       ExportPresetManager.LoadFromFile(brokenFile);
       ExportPresetManager.Save();
