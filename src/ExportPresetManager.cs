@@ -48,8 +48,7 @@ namespace Elravo.Reporting.Shared
       {
         if (File.Exists(aFilename))
         {
-          var qml = QmlDocument.CreateFromFile(aFilename);
-          Settings = qml;
+          Settings = QmlDocument.CreateFromFile(aFilename);
           sFullFilename = aFilename;
         }
         else
@@ -105,8 +104,8 @@ namespace Elravo.Reporting.Shared
     /// </summary>
     private static QmlElementNode FindPreset(string aDisplayName, string aExporterName)
     {
-      var Entries = Settings.SelectNodes($"/{RootTagName}/{EntryTagName}");
-      foreach (QmlElementNode entry in Entries)
+      var entries = Settings.SelectNodes($"/{RootTagName}/{EntryTagName}");
+      foreach (QmlElementNode entry in entries)
       {
         if (entry.Attributes[AttrDisplayName] == aDisplayName && entry.Attributes[AttrType] == aExporterName)
         {
@@ -141,9 +140,9 @@ namespace Elravo.Reporting.Shared
         return false;
       }
 
-      if (aSettings is QmlDocument)
+      if (aSettings is QmlDocument document)
       {
-        aSettings = (aSettings as QmlDocument).RootNode;
+        aSettings = document.RootNode;
       }
 
       string exporterName = aSettings.Attributes[AttrType];
@@ -169,12 +168,12 @@ namespace Elravo.Reporting.Shared
     public static List<string> GetPresets(string aExporterName = null)
     {
       var results = new List<string>();
-      var p = Settings.SelectNodes($"/{RootTagName}/{EntryTagName}");
-      foreach (QmlElementNode n in p)
+      var entries = Settings.SelectNodes($"/{RootTagName}/{EntryTagName}");
+      foreach (QmlElementNode entry in entries)
       {
-        if (aExporterName == null || n.Attributes[AttrType] == aExporterName)
+        if (aExporterName == null || entry.Attributes[AttrType] == aExporterName)
         {
-          var name = n.Attributes[AttrDisplayName];
+          var name = entry.Attributes[AttrDisplayName];
           if (!string.IsNullOrEmpty(name))
           {
             results.Add(name);
