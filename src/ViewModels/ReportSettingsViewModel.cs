@@ -169,7 +169,7 @@ namespace Elravo.Reporting.Shared.ViewModels
           string res = ValidateFileName(Filename);
           if (!string.IsNullOrEmpty(res))
           {
-            error = string.Join(Environment.NewLine, res);
+            error = res;
           }
         }
 
@@ -280,11 +280,11 @@ namespace Elravo.Reporting.Shared.ViewModels
     /// Static, so it is shared by all instances and keyed by the concrete view model type.
     /// ClearSelection writes it and ClearCachedSelection empties it.
     /// </summary>
-    static readonly Dictionary<Type, List<ulong>> mCachedLastSelection = new Dictionary<Type, List<ulong>>();
+    static readonly Dictionary<Type, List<ulong>> sCachedLastSelection = new Dictionary<Type, List<ulong>>();
 
     public static void ClearCachedSelection()
     {
-      mCachedLastSelection.Clear();
+      sCachedLastSelection.Clear();
     }
 
     /// <summary>
@@ -306,10 +306,10 @@ namespace Elravo.Reporting.Shared.ViewModels
     void SetLastSelection()
     {
       List<ulong> selections = null;
-      if (!mCachedLastSelection.TryGetValue(GetType(), out selections))
+      if (!sCachedLastSelection.TryGetValue(GetType(), out selections))
       {
         selections = new List<ulong>();
-        mCachedLastSelection.Add(GetType(), selections);
+        sCachedLastSelection.Add(GetType(), selections);
       }
 
       selections.Clear();
@@ -326,28 +326,28 @@ namespace Elravo.Reporting.Shared.ViewModels
     {
       // The list is copied so the caller's list stays unchanged. Priority: the given selection,
       // else the current model, else the root default with recursion forced on.
-      var model = new List<BusinessModel>(aSelectedModels);
+      var models = new List<BusinessModel>(aSelectedModels);
 
-      if (model.Count == 0)
+      if (models.Count == 0)
       {
         // current selection was empty
 
         if (aCurrentModel != null)
         {
           // use current POI if exists
-          model.Add(aCurrentModel);
+          models.Add(aCurrentModel);
         }
         else
         {
           // try to restore the last selection
-          aRecursive = !GetLastSelection(model);
+          aRecursive = !GetLastSelection(models);
         }
       }
 
       HashSet<ulong> checkedModels = new HashSet<ulong>();
       // Example: a descendable folder F with exportable children C1 and C2 checks F, C1 and C2
       // when aRecursive is true. When it is false, F adds nothing unless F itself is exportable.
-      foreach (BusinessModel businessModel in model)
+      foreach (BusinessModel businessModel in models)
       {
         if (Filter.IsDescendable(businessModel))
         {
@@ -398,9 +398,9 @@ namespace Elravo.Reporting.Shared.ViewModels
     protected virtual void VerifyCheckedModels(List<ulong> aCheckedModels)
     {
       // Only exportable models count, so a selection of folders alone leaves the export disabled.
-      IEnumerable<BusinessModel> boundaries = aCheckedModels.Select(id => ModelRepository.Instance.GetModel<BusinessModel>(id));
+      IEnumerable<BusinessModel> checkedModels = aCheckedModels.Select(id => ModelRepository.Instance.GetModel<BusinessModel>(id));
 
-      int exportables = boundaries.Count(Filter.IsExportable);
+      int exportables = checkedModels.Count(Filter.IsExportable);
       AdjustToCount(exportables);
     }
 
@@ -421,23 +421,23 @@ namespace Elravo.Reporting.Shared.ViewModels
 
       // The dialog starts from the current Filename. Filename changes, marking the settings dirty,
       // only when the user confirms.
-      var screenShotDialog = new SaveFileDialog
-                             {
-                               FileName = Path.GetFileName(Filename),
-                               InitialDirectory = Path.GetDirectoryName(Filename),
-                               DefaultExt = aDefaultExtension,
-                               AddExtension = true,
-                               CheckPathExists = true,
-                               Filter = aFilter,
-                             };
+      var saveFileDialog = new SaveFileDialog
+                           {
+                             FileName = Path.GetFileName(Filename),
+                             InitialDirectory = Path.GetDirectoryName(Filename),
+                             DefaultExt = aDefaultExtension,
+                             AddExtension = true,
+                             CheckPathExists = true,
+                             Filter = aFilter,
+                           };
       if (!string.IsNullOrEmpty(aCaptionLid))
       {
-        screenShotDialog.Title = texts.LocalizeStringNoFormat(aCaptionLid);
+        saveFileDialog.Title = texts.LocalizeStringNoFormat(aCaptionLid);
       }
 
-      if (screenShotDialog.ShowDialog() == true)
+      if (saveFileDialog.ShowDialog() == true)
       {
-        Filename = screenShotDialog.FileName;
+        Filename = saveFileDialog.FileName;
       }
     }
 
@@ -447,15 +447,15 @@ namespace Elravo.Reporting.Shared.ViewModels
 
       // The chosen folder is stored in Filename, so folder exports use the same property and
       // validation.
-      var screenShotDialog = new WF.FolderBrowserDialog {ShowNewFolderButton = true};
+      var folderDialog = new WF.FolderBrowserDialog {ShowNewFolderButton = true};
       if (!string.IsNullOrEmpty(aDescriptionLid))
       {
-        screenShotDialog.Description = texts.LocalizeStringNoFormat(aDescriptionLid);
+        folderDialog.Description = texts.LocalizeStringNoFormat(aDescriptionLid);
       }
 
-      if (screenShotDialog.ShowDialog() == WF.DialogResult.OK)
+      if (folderDialog.ShowDialog() == WF.DialogResult.OK)
       {
-        Filename = screenShotDialog.SelectedPath;
+        Filename = folderDialog.SelectedPath;
       }
     }
 
@@ -565,9 +565,9 @@ namespace Elravo.Reporting.Shared.ViewModels
       // gives a Preset with DisplayName Weekly and Type T, wrapping an ExportSettings element with
       // Type T and a Filename child. GetPreset later returns that ExportSettings element.
       QmlDocument qml = new QmlDocument("ExportSettings", "Type", mPluginInfo.Techname);
-      if (Model as ReportSettingsModel != null)
+      if (Model is ReportSettingsModel settings)
       {
-        (Model as ReportSettingsModel).AddToQml(qml.RootNode);
+        settings.AddToQml(qml.RootNode);
       }
 
 
@@ -613,9 +613,9 @@ namespace Elravo.Reporting.Shared.ViewModels
       {
         // Needs a ReportSettingsModel. ReadFromQml sets the model directly, not through this view
         // model's Filename, so SetDirty is not called.
-        if (Model as ReportSettingsModel != null)
+        if (Model is ReportSettingsModel settings)
         {
-          (Model as ReportSettingsModel).ReadFromQml(preset);
+          settings.ReadFromQml(preset);
           ConfigChanged();
           mDirty = false;
         }
