@@ -51,18 +51,17 @@ namespace Elravo.Reporting.Shared
         {
             var pluginList = (aAssembly == null) ? ReflectUtils.FindTypesDerivedFromClass<IReportingPluginHandle>() : ReflectUtils.FindTypesDerivedFromClass<IReportingPluginHandle>(aAssembly);
 
-            foreach (Type interfaceType in pluginList)
+            foreach (Type pluginType in pluginList)
             {
                 try
                 {
                     // With no parameterless constructor, GetConstructor returns null and Invoke
                     // throws, which the catch logs.
-                    IReportingPluginHandle reportPlugin = interfaceType.GetConstructor(Type.EmptyTypes).Invoke(null) as IReportingPluginHandle;
+                    IReportingPluginHandle reportPlugin = pluginType.GetConstructor(Type.EmptyTypes).Invoke(null) as IReportingPluginHandle;
                     if (reportPlugin == null) continue;
 
                     // A plugin whose Initialize returns false is neither registered nor logged.
-                    var success = reportPlugin.Initialize();
-                    if (success)
+                    if (reportPlugin.Initialize())
                     {
                         var pluginInfo = reportPlugin.GetInfo();
 
@@ -77,7 +76,7 @@ namespace Elravo.Reporting.Shared
                 }
                 catch (Exception e)
                 {
-                    ApplicationManifest.GetLogger().DumpException(e, $"Failed to add plugin '{interfaceType}'");
+                    ApplicationManifest.GetLogger().DumpException(e, $"Failed to add plugin '{pluginType}'");
                 }
             }
         }
