@@ -9,13 +9,13 @@ namespace Elravo.Reporting.Shared
     /// <summary>
     /// The base interface for all report settings models.
     /// </summary>
-    [InterfaceIdAttribute(90)]
+    [InterfaceId(90)]
     public interface ICReportSettingsModel
     {
         /// <summary>
         /// The output path and filename of the report after export
         /// </summary>
-        [PropertyIdAttribute(1)]
+        [PropertyId(1)]
         string Filename {get; set;}
 
         IInterfaceSchema ReportSettingsModelInterfaceSchema { get; }

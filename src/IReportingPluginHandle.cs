@@ -5,7 +5,6 @@
  */
 using System.Windows;
 using Elravo.Reporting.Shared.ViewModels;
-using Elravo.Utils.Qml;
 
 namespace Elravo.Reporting.Shared
 {
