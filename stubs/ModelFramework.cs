@@ -122,7 +122,7 @@ namespace Elravo.ModelFramework
     }
   }
 
-  public class UiModel : BaseModel, IModelBase, IPublicPropertyChangedRaiser, INotifyPropertyChanged
+  public class UiModel : BaseModel, IModelBase, IPublicPropertyChangedRaiser
   {
     public virtual IClassSchema ClassSchema => null;
 
@@ -178,15 +178,13 @@ namespace Elravo.ModelFramework.Schema
   {
   }
 
+  // The id attributes take the ids that the maker's framework reads; nothing here reads them.
   [AttributeUsage(AttributeTargets.Interface)]
   public class InterfaceIdAttribute : Attribute
   {
     public InterfaceIdAttribute(int aId)
     {
-      Id = aId;
     }
-
-    public int Id { get; }
   }
 
   [AttributeUsage(AttributeTargets.Property)]
@@ -194,10 +192,7 @@ namespace Elravo.ModelFramework.Schema
   {
     public PropertyIdAttribute(int aId)
     {
-      Id = aId;
     }
-
-    public int Id { get; }
   }
 }
 
@@ -208,10 +203,7 @@ namespace Elravo.ModelFramework.Attributes
   {
     public ClassIdAttribute(int aId)
     {
-      Id = aId;
     }
-
-    public int Id { get; }
   }
 
   /// <summary>
